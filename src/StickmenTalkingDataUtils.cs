@@ -1,0 +1,10 @@
+/// <summary>
+/// Names of the analytics events.
+/// </summary>
+public class StickmenTalkingDataUtils
+{
+    public enum CustomEvent
+    {
+        AR_Scan,
+    }
+}
