@@ -113,7 +113,9 @@ public class Host
         {
             switch (c)
             {
-                case Text text when text.enabled && text.text.Length > 0: items.Add("text \"" + text.text + "\""); break;
+                case Text text when text.enabled && text.text.Length > 0:
+                    items.Add("text \"" + text.text + "\"" + (text.rectTransform.anchoredPosition.x != 0 ? " at " + text.rectTransform.anchoredPosition : ""));
+                    break;
                 case InputField input: items.Add("input \"" + input.text + "\""); break;
                 case Toggle toggle: items.Add("toggle " + (toggle.isOn ? "on" : "off")); break;
                 case Dropdown dropdown: items.Add("options [" + string.Join(", ", dropdown.options.Select(o => o.text)) + "] value " + dropdown.value); break;
