@@ -168,15 +168,11 @@ namespace UnityEngine
             return Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
         public static void DeleteKey(string key)
         {
             if (Values.Remove(key))
                 File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
-
-        public static void Save() { }
     }
 
     /// <summary>Public fields by exact name; missing fields keep their defaults.</summary>
@@ -186,7 +182,6 @@ namespace UnityEngine
         {
             IncludeFields = true,
             NumberHandling = JsonNumberHandling.AllowReadingFromString,
-            Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
         };
 
         public static T FromJson<T>(string json)
@@ -202,8 +197,6 @@ namespace UnityEngine
                 throw new ArgumentException("JSON parse error: " + e.Message, e);
             }
         }
-
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), s_Options); }
     }
 
     public static class ColorUtility

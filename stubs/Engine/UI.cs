@@ -135,8 +135,6 @@ namespace UnityEngine.UI
         {
             public string text;
             public Sprite image;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
         }
 
         public class DropdownEvent : UnityEvent<int> { }
