@@ -32,11 +32,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public override bool Equals(object other) { return other is Object o ? this == o : (other == null && m_Destroyed); }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-        public static implicit operator bool(Object o) { return o != null; }
         public override string ToString() { return name; }
-
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
 
         /// <summary>Deep-copies the original's GameObject tree; references inside the copy point at the copy.</summary>
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
@@ -51,7 +47,7 @@ namespace UnityEngine
                 copy.transform.m_Parent = parent;
                 parent.m_Children.Add(copy.transform);
             }
-            EngineHost.SetInScene(copy, true);
+            EngineHost.Register(copy);
             return (T)map[original];
         }
 
@@ -89,8 +85,6 @@ namespace UnityEngine
         internal bool m_IsPrefab;
         Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         /// <summary>A copy made by Instantiate, not yet in the scene.</summary>
         internal GameObject(string name, Transform transform)
         {
@@ -107,7 +101,7 @@ namespace UnityEngine
             m_Transform = rect ? new RectTransform() : new Transform();
             m_Transform.gameObject = this;
             m_Components.Add(m_Transform);
-            EngineHost.SetInScene(this, true);
+            EngineHost.Register(this);
             foreach (var type in components.Where(t => t != typeof(RectTransform) && t != typeof(Transform)))
                 AddComponent(type);
         }
@@ -238,16 +232,12 @@ namespace UnityEngine
         {
             if (newParent == m_Parent)
                 return;
-            bool wasInPrefab = IsInPrefab();
             if (m_Parent != null)
                 m_Parent.m_Children.Remove(this);
             m_Parent = newParent;
             if (newParent != null)
                 newParent.m_Children.Add(this);
-            if (wasInPrefab != IsInPrefab())
-                EngineHost.SetInScene(gameObject, wasInPrefab);
-            else
-                EngineHost.Refresh(gameObject);
+            EngineHost.Refresh(gameObject);
         }
 
         internal bool IsInPrefab() { return root.gameObject.m_IsPrefab; }
