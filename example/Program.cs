@@ -31,6 +31,7 @@ public static class Program
         Scenes.Register();
         SceneManager.LoadScene(GlobalSettings.UNITY_LOGIN_SCENE);
         var host = new Host();
+        host.RunFrames(Host.FRAME_TIME); // the scene is built before the first command is read
         var lines = new BlockingCollection<string>();
         new Thread(() =>
         {

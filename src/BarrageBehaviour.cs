@@ -3,9 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// On the AR video prefab's root. While it is active and barrages are switched on, the barrages of
-/// this run enter one by one from the right of the barrage area, cross it in rows and are removed
-/// once they have left it on the left.
+/// On the AR video prefab's root. While it is active, barrages are switched on and its video shows
+/// them (bullet_show), the barrages of this run enter one by one from the right of the barrage
+/// area, cross it in rows and are removed once they have left it on the left.
 /// </summary>
 public class BarrageBehaviour : MonoBehaviour
 {
@@ -19,6 +19,7 @@ public class BarrageBehaviour : MonoBehaviour
     static List<GameObject> s_Barrages = new List<GameObject>();
 
     StickmenGameController m_GameController;
+    NetworkVideoPlaybackBehaviour m_Video;
     List<RectTransform> m_Barrages = new List<RectTransform>();
     int m_NextItem = 0;
     float m_SpawnCountdown = 0f;
@@ -26,6 +27,7 @@ public class BarrageBehaviour : MonoBehaviour
     void Start()
     {
         m_GameController = GameObject.Find("StickmenGameController").GetComponent<StickmenGameController>();
+        m_Video = GetComponentInChildren<NetworkVideoPlaybackBehaviour>(true);
     }
 
     void Update()
@@ -33,7 +35,7 @@ public class BarrageBehaviour : MonoBehaviour
         RectTransform area = m_GameController.m_BarrageCanvas.GetComponent<RectTransform>();
         var items = StickmenNetwork.Instance.barrageInfo.items;
 
-        if (m_GameController.barrageEnabled)
+        if (m_GameController.barrageEnabled && m_Video.m_BulletShow)
         {
             m_SpawnCountdown -= Time.deltaTime;
             if (m_SpawnCountdown <= 0 && m_NextItem < items.Count)

@@ -173,6 +173,15 @@ public class JobTests : TestBase
         float x = barrage.rectTransform.anchoredPosition.x;
         Run(0.2f);
         Assert.True(barrage.rectTransform.anchoredPosition.x < x);
+
+        // The portrait card's video has bullet_show off: its barrage is sent but does not fly.
+        Do("lose card_landscape");
+        Track("card_portrait");
+        Do("type BarrageInput quiet", "click SendBarrage");
+        Assert.True(Until(() => StickmenNetwork.Instance.barrageInfo.items.Count == 2));
+        Assert.Equal(L(Locs.L_BARRAGE_HINT_SUCCESS), Get<Text>("BarrageHint").text);
+        Run(1.5f);
+        Assert.Equal(0, area.childCount);
     }
 
     [Fact]
