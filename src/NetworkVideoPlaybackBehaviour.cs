@@ -579,6 +579,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
 
             Debug.Log("Could not load video '" + mLocalPath + "' for media type " + mMediaType);
             HandleStateChange(VideoPlayerHelper.MediaState.ERROR);
+            mCurrentState = VideoPlayerHelper.MediaState.ERROR;
         }
     }
 
@@ -590,6 +591,9 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
         {
             Debug.Log("Cannot prepare video, as the player is in error state.");
             HandleStateChange(VideoPlayerHelper.MediaState.ERROR);
+            mCurrentState = VideoPlayerHelper.MediaState.ERROR;
+            // mInitInProgess stays set, as on the other failure paths, so init is not retried.
+            yield break;
         }
         else
         {
@@ -741,6 +745,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
 
     /// <summary>
     /// mVideoPlayer is null when the download never succeeded; otherwise the player is released.
+    /// The video texture goes with it.
     /// </summary>
     private void OnDestroy()
     {
@@ -749,6 +754,8 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
             mVideoPlayer.Deinit();
             mVideoPlayer = null;
         }
+        if (mVideoTexture != null)
+            Destroy(mVideoTexture);
     }
 
     public void ShowBusyIcon()
@@ -828,6 +835,9 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
 
         Debug.Log("InitVideoTexture with size: " + width + " x " + height);
 
+        // A rebuilt player gets a new texture; the previous one is released.
+        if (mVideoTexture != null)
+            Destroy(mVideoTexture);
         // Under GL_30 the texture is created 0x0 in RGB565. Other APIs get a BGRA32 texture at the
         // video's size.
         mVideoTexture =

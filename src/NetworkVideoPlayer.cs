@@ -17,9 +17,8 @@ public class NetworkVideoPlayer : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Touch counts every frame a finger stays down, so a held touch keeps retriggering this
-        // branch.
-        if (Input.GetKeyDown(KeyCode.Space) || Input.touchCount > 0) {
+        // A touch counts only in the frame it begins, so a held finger acts once.
+        if (Input.GetKeyDown(KeyCode.Space) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)) {
             // An empty url marks that the clip has not been downloaded yet; once set, taps only
             // toggle play and pause.
             if (string.IsNullOrEmpty(m_VideoPlayer.url)) {

@@ -42,7 +42,7 @@ public class StickmenGameController : MonoBehaviour
     bool m_IsBarrageInHighLight = false;
     /// <summary>
     /// Seconds the barrage area stays at full opacity after a highlight. With the default of 5,
-    /// FixedUpdate fades it to alpha 0.5 after about 5 s.
+    /// Update fades it to alpha 0.5 after about 5 s.
     /// </summary>
     public float m_BarrageHightlightLastingTime = 5f;
     float m_TimeRemainInHightLight = 0f;
@@ -132,11 +132,9 @@ public class StickmenGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on the fixed timestep, so the highlight countdown uses Time.fixedDeltaTime. The Escape
-    /// check also runs here, and GetKeyDown is sampled per frame, so a press can be missed or seen
-    /// twice depending on the fixed rate.
+    /// Runs once a frame, as GetKeyDown is sampled per frame, so each Escape press is handled once.
     /// </summary>
-    void FixedUpdate()
+    void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
@@ -174,7 +172,7 @@ public class StickmenGameController : MonoBehaviour
 
         if (m_IsBarrageInHighLight)
         {
-            m_TimeRemainInHightLight -= Time.fixedDeltaTime;
+            m_TimeRemainInHightLight -= Time.deltaTime;
             // When the countdown passes zero, the barrage area dims to half opacity instead of
             // hiding.
             if (m_TimeRemainInHightLight < 0)
@@ -272,15 +270,16 @@ public class StickmenGameController : MonoBehaviour
                     {
                         if (trackalbe.TrackableName == item.arName)
                         {
-                            // The callback reads the input field when the server answers, not when
-                            // the message was sent. Text edited in between would be the text added
-                            // locally.
-                            StickmenNetwork.Instance.SendBarrage(item.id, m_SendBarrageInputField.text, () =>
+                            // The sent text is added locally; the field is cleared only if it was
+                            // not edited before the server answered.
+                            string text = m_SendBarrageInputField.text;
+                            StickmenNetwork.Instance.SendBarrage(item.id, text, () =>
                             {
                                 var barrageInfo = new BarrageInfo.BarrageInfoItem();
-                                barrageInfo.text = m_SendBarrageInputField.text;
+                                barrageInfo.text = text;
                                 StickmenNetwork.Instance.barrageInfo.items.Add(barrageInfo);
-                                m_SendBarrageInputField.text = string.Empty;
+                                if (m_SendBarrageInputField.text == text)
+                                    m_SendBarrageInputField.text = string.Empty;
 
                                 m_BarrageHint.text = Localization.Instance.L(Locs.L_BARRAGE_HINT_SUCCESS);
                                 setBarrageLastingHighlight();
@@ -332,6 +331,7 @@ public class StickmenGameController : MonoBehaviour
         // OnSwitchToScanPage turns them back on.
         m_OrientationControl.enabled = false;
         m_IsInLocalPage = true;
+        CancelInvoke("EnableVuforia");
         DisableVuforia();
     }
 

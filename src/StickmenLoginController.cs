@@ -107,12 +107,13 @@ public class StickmenLoginController : MonoBehaviour
                 if (GlobalSettings.UNITY_MAIN_PAGE)
                 {
                     // For main-page users, LoadScene is called directly and the async load below
-                    // is also started with the same name.
+                    // is not started.
                     if (StickmenNetwork.Instance.loginResult != null &&
                         StickmenNetwork.Instance.loginResult.otherPermission)
                     {
                         AsyncSceneName = m_MainPage;
                         SceneManager.LoadScene(m_MainPage);
+                        return;
                     }
                     else if (GlobalSettings.STICKMEN_PHASE_1)
                     {

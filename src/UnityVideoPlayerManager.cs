@@ -49,7 +49,10 @@ public class UnityVideoPlayerManager : MonoBehaviour
         m_VideoPlayer.time = fraction * m_VideoPlayer.length;
     }
 
-    void Update()
+    /// <summary>
+    /// Late, so the scene's Update still sees the video playing and leaves this Escape to it.
+    /// </summary>
+    void LateUpdate()
     {
         if (m_IsShowing && Input.GetKeyDown(KeyCode.Escape))
         {

@@ -247,7 +247,9 @@ public class JobTests : TestBase
         Assert.Equal(0, Get<UIPanelVideoList>("VideoList").videoCount);
         Run(0.6f);
         Assert.Equal(TrackableBehaviour.Status.NOT_FOUND, Target("card_landscape").CurrentStatus);
-        Do("key Escape");
+        // A frame as long as two fixed steps handles the press once.
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Frame(0.04f);
         Assert.Equal("FadeOut", Get<Animator>("LocalVideoPage").currentState);
         Assert.False(Active("QuitConfirmPage"));
         Run(0.6f);
@@ -272,6 +274,11 @@ public class JobTests : TestBase
         Do("click CancelLogout");
         Assert.False(Active("QuitConfirmPage"));
         Do("key Escape");
+        Assert.True(Active("QuitConfirmPage"));
+        // A frame shorter than the fixed step still sees the press.
+        Do("click CancelLogout");
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Frame(0.01f);
         Assert.True(Active("QuitConfirmPage"));
         Do("click ConfirmLogout");
         Assert.True(Until(() => EngineHost.activeScene == "Login"));
@@ -306,5 +313,9 @@ public class JobTests : TestBase
         Assert.False(player.isPlaying);
         Do("key Space");
         Assert.True(player.isPlaying);
+        // A tap's finger stays down for several frames and toggles once.
+        Do("tap NetworkVideo");
+        Run(0.2f);
+        Assert.False(player.isPlaying);
     }
 }

@@ -63,6 +63,15 @@ namespace UnityEngine
         /// <summary>True during the frame the host pressed the key.</summary>
         public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
         public static int touchCount { get; internal set; }
+        internal static Touch s_Touch;
+        public static Touch GetTouch(int index) { return s_Touch; }
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public TouchPhase phase;
     }
 
     public enum ScreenOrientation

@@ -297,6 +297,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
+        public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
     }
 
     /// <summary>Copies GameObject trees for Instantiate, as Unity's serializer would: public and
