@@ -5,14 +5,11 @@ using UnityEngine.EventSystems;
 
 using UnityEngine.Video;
 
-using UnityEngine.XR.iOS;
 using System;
 using System.Collections.Generic;
-using UnityEngine.Analytics;
 
 using System.Linq;
 using Vuforia;
-using UnityEngine.XR.WSA.WebCam;
 
 //Game的控制主要体现在视频播放控制，功能按钮控制和与服务器交互
 public class StickmenGameController : MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
-using DG.Tweening;
 using System.IO;
 using LitJson;
 using System.Linq;

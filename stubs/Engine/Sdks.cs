@@ -1,5 +1,4 @@
-// Stand-in for the TalkingData analytics SDK, and empty namespaces for imports that the scripts
-// name but use nothing of (Unity's Analytics, XR and WebCam, DOTween).
+// Stand-in for the TalkingData analytics SDK.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,8 +16,3 @@ public static class TalkingDataGA
         Debug.Log("TalkingDataGA.OnEvent: " + actionId + " {" + string.Join(", ", text) + "}");
     }
 }
-
-namespace UnityEngine.Analytics { internal static class Placeholder { } }
-namespace UnityEngine.XR.iOS { internal static class Placeholder { } }
-namespace UnityEngine.XR.WSA.WebCam { internal static class Placeholder { } }
-namespace DG.Tweening { internal static class Placeholder { } }
