@@ -96,8 +96,8 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
         // A cached file needs no progress hint, so this decides whether a percentage is shown.
         if (!string.IsNullOrEmpty(m_Url))
         {
-            string npath = StickmenNetwork.GetLocalPath(m_Url);
-            mIsReadFromLocal = System.IO.File.Exists(npath);
+            string localPath = StickmenNetwork.GetLocalPath(m_Url);
+            mIsReadFromLocal = System.IO.File.Exists(localPath);
         }
         // Null or empty URL: show the error state and start no download. The colour key, replay
         // flag and mirror below still run.
@@ -120,7 +120,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                         {
                             Texture2D tex = www.texture;
                             Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
-                            RectTransform re = m_ThumbImage.transform as RectTransform;
+                            RectTransform thumbRect = m_ThumbImage.transform as RectTransform;
                             m_ThumbImage.sprite = sprite;
                             // Stored as float so the ratio comparisons divide in floating point.
                             // These are the thumbnail's pixel sizes, and PrepareVideo and
@@ -152,15 +152,15 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                                             // width and take the height from the picture ratio.
                                             // Target (1, 0.75) with a 1920x1080 picture gives 102
                                             // x 57.375.
-                                            re.sizeDelta = new Vector2((imgTargetSize.x * 100) * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2((imgTargetSize.x * 100) * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
                                         }
                                         else if (mVideoWidth / mVideoHeight< imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, (imgTargetSize.y * 100)* m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, (imgTargetSize.y * 100)* m_FillImageExt);
                                         }
                                         else if (mVideoWidth / mVideoHeight == imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                         }
                                         break;
                                     case 1:
@@ -170,36 +170,36 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                                             // height and take the width from the picture ratio, so
                                             // the sides overflow. Target (1, 0.75) with 1920x1080
                                             // gives about 136 x 76.5.
-                                            re.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                             Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                         }
                                         else if (mVideoWidth / mVideoHeight < imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
                                             Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                         }
                                         else if (mVideoWidth / mVideoHeight == imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                         }
                                         break;
                                     case 2:
-                                        re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                        thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                         break;
                                     default:
                                         if (mVideoWidth / mVideoHeight > imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                             Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                         }
                                         else if (mVideoWidth / mVideoHeight < imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
                                             Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                         }
                                         else if (mVideoWidth / mVideoHeight == imgTargetSize.x / imgTargetSize.y)
                                         {
-                                            re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                         }
                                         break;
                                 }
@@ -208,7 +208,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                             {
                                 // Without fill, keep the current width and match the picture
                                 // aspect: width 300 and a 640x480 picture give height 225.
-                                re.sizeDelta = new Vector2(re.sizeDelta.x, re.sizeDelta.x * tex.height / tex.width);
+                                thumbRect.sizeDelta = new Vector2(thumbRect.sizeDelta.x, thumbRect.sizeDelta.x * tex.height / tex.width);
                             }
                             m_ThumbImage.gameObject.SetActive(true);    
                         }
@@ -227,7 +227,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                             {
                                 Texture2D tex = www.texture;
                                 Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
-                                RectTransform re = m_ThumbImage.transform as RectTransform;
+                                RectTransform thumbRect = m_ThumbImage.transform as RectTransform;
                                 m_ThumbImage.sprite = sprite;
                                 // Sizing uses mVideoWidth and mVideoHeight as recorded by the main
                                 // thumbnail callback, not this picture's own size.
@@ -243,57 +243,57 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                                         case 0:
                                             if (mVideoWidth / mVideoHeight > imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2((imgTargetSize.x * 100) * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2((imgTargetSize.x * 100) * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
                                             }
                                             else if (mVideoWidth / mVideoHeight < imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, (imgTargetSize.y * 100) * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, (imgTargetSize.y * 100) * m_FillImageExt);
                                             }
                                             else if (mVideoWidth / mVideoHeight == imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                             }
                                             break;
                                         case 1:
                                             if (mVideoWidth / mVideoHeight > imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                                 Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                             }
                                             else if (mVideoWidth / mVideoHeight < imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
                                                 Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                             }
                                             else if (mVideoWidth / mVideoHeight == imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                             }
                                             break;
                                         case 2:
-                                            re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                            thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                             break;
                                         default:
                                             if (mVideoWidth / mVideoHeight > imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2((imgTargetSize.y / mVideoHeight) * mVideoWidth * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                                 Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                             }
                                             else if (mVideoWidth / mVideoHeight < imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.x / mVideoWidth * mVideoHeight * 100 * m_FillImageExt);
                                                 Debug.Log(((mVideoWidth / mVideoHeight).ToString()) + "," + ((imgTargetSize.x / imgTargetSize.y).ToString()));
                                             }
                                             else if (mVideoWidth / mVideoHeight == imgTargetSize.x / imgTargetSize.y)
                                             {
-                                                re.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
+                                                thumbRect.sizeDelta = new Vector2(imgTargetSize.x * 100 * m_FillImageExt, imgTargetSize.y * 100 * m_FillImageExt);
                                             }
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    re.sizeDelta = new Vector2(re.sizeDelta.x, re.sizeDelta.x * tex.height / tex.width);
+                                    thumbRect.sizeDelta = new Vector2(thumbRect.sizeDelta.x, thumbRect.sizeDelta.x * tex.height / tex.width);
                                 }
                                 m_ThumbImage.gameObject.SetActive(true);     
                             }
@@ -307,8 +307,8 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                 mCurrentState = VideoPlayerHelper.MediaState.NOT_READY;
                 // Checked again right before the request so the hint is hidden at once for a
                 // cached file.
-                string npath = StickmenNetwork.GetLocalPath(m_Url);
-                mIsReadFromLocal = System.IO.File.Exists(npath);
+                string localPath = StickmenNetwork.GetLocalPath(m_Url);
+                mIsReadFromLocal = System.IO.File.Exists(localPath);
                 if (mIsReadFromLocal)
                 {
                     m_HintText.text = string.Empty;
@@ -793,37 +793,37 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
     {
         // Fullscreen plays only from the cached local file; with no file the double tap does
         // nothing.
-        string npath = StickmenNetwork.GetLocalPath(m_Url);
-        if (System.IO.File.Exists(npath))
+        string localPath = StickmenNetwork.GetLocalPath(m_Url);
+        if (System.IO.File.Exists(localPath))
         {
             if (USE_CUSTOM_VIDEO_PLAYER)
             {
                 // The aspect ratio comes from the thumbnail sprite, not the video, so a sprite
                 // must already be set.
-                float v_width = (float)m_ThumbImage.sprite.texture.width;
-                float v_height = (float)m_ThumbImage.sprite.texture.height;
-                float aspectRatio = v_width / v_height;
+                float thumbWidth = (float)m_ThumbImage.sprite.texture.width;
+                float thumbHeight = (float)m_ThumbImage.sprite.texture.height;
+                float aspectRatio = thumbWidth / thumbHeight;
 
                 // Any orientation other than the two landscape ones, including upside-down
                 // portrait, is passed as Portrait.
-                ScreenOrientation sov = Screen.orientation;
-                if (sov != ScreenOrientation.LandscapeLeft && sov != ScreenOrientation.LandscapeRight)
-                    sov = ScreenOrientation.Portrait;
+                ScreenOrientation orientation = Screen.orientation;
+                if (orientation != ScreenOrientation.LandscapeLeft && orientation != ScreenOrientation.LandscapeRight)
+                    orientation = ScreenOrientation.Portrait;
 
                 // Position as a fraction of the length: 30 of 120 gives 0.25.
                 float currentTime = mVideoPlayer.GetCurrentPosition() / mVideoPlayer.GetLength();
-                m_GameController.m_CustomPlayer.doPlayVideo(npath, sov, aspectRatio, true, true);
+                m_GameController.m_CustomPlayer.doPlayVideo(localPath, orientation, aspectRatio, true, true);
                 m_GameController.m_CustomPlayer.forceAnchorToPlayPosition(currentTime);
             }else
             {
-                ScreenOrientation o = ScreenOrientation.Portrait;
+                ScreenOrientation orientation = ScreenOrientation.Portrait;
                 // Landscape only when the thumbnail is wider than tall. A square or missing
                 // thumbnail gives Portrait.
                 if (m_ThumbImage.sprite != null && m_ThumbImage.sprite.texture != null && m_ThumbImage.sprite.texture.width > m_ThumbImage.sprite.texture.height)
                 {
-                    o = ScreenOrientation.Landscape;
+                    orientation = ScreenOrientation.Landscape;
                 }
-                GlobalVideoPlayerHelper.RequestPlayFullScreenVideo(npath, o);
+                GlobalVideoPlayerHelper.RequestPlayFullScreenVideo(localPath, orientation);
             }
         }
     }

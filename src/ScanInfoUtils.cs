@@ -6,13 +6,13 @@ public class ScanInfoUtils {
     /// Returns false and leaves the target untouched when the JSON has no "array" field; otherwise
     /// replaces all items and clears the error flag.
     /// </summary>
-    public static bool ParseFromJsonString(string dataStr, ref ScanInfo m_ScanInfo) {
+    public static bool ParseFromJsonString(string dataStr, ref ScanInfo scanInfo) {
         // JsonUtility cannot read a bare top-level array, so the payload must be an object
         // wrapping it under "array".
         ScanInfoJsonRoot dataJsonObject = JsonUtility.FromJson<ScanInfoJsonRoot>(dataStr);
         if (dataJsonObject != null && dataJsonObject.array != null) {
-            m_ScanInfo.isError = false;
-            m_ScanInfo.items.Clear();
+            scanInfo.isError = false;
+            scanInfo.items.Clear();
             for (int i = 0; i < dataJsonObject.array.Length; ++i) {
                 var item = new ScanInfo.ScanInfoItem();
                 item.id = dataJsonObject.array[i].id;
@@ -26,7 +26,7 @@ public class ScanInfoUtils {
                 item.playingModel = dataJsonObject.array[i].playing_model;
                 item.playingStyle = dataJsonObject.array[i].playing_style;
                 item.bulletShow = dataJsonObject.array[i].bullet_show;
-                m_ScanInfo.items.Add(item);
+                scanInfo.items.Add(item);
             }
 
             return true;

@@ -6,15 +6,15 @@ public class SchoolInfoUtils {
     /// Returns false and leaves the target untouched when parsing yields null; otherwise overwrites
     /// every field and clears the error flag.
     /// </summary>
-    public static bool ParseFromJsonString(string dataStr, ref SchoolInfo m_SchoolInfo) {
+    public static bool ParseFromJsonString(string dataStr, ref SchoolInfo schoolInfo) {
         SchoolInfoJson dataJsonObject = JsonUtility.FromJson<SchoolInfoJson>(dataStr);
         if (dataJsonObject != null) {
-            m_SchoolInfo.isError = false;
-            m_SchoolInfo.name = dataJsonObject.name;
-            m_SchoolInfo.splash = dataJsonObject.splash;
-            m_SchoolInfo.datFile = dataJsonObject.dat_file;
-            m_SchoolInfo.xmlFile = dataJsonObject.xml_file;
-            m_SchoolInfo.logoFile = dataJsonObject.logo;
+            schoolInfo.isError = false;
+            schoolInfo.name = dataJsonObject.name;
+            schoolInfo.splash = dataJsonObject.splash;
+            schoolInfo.datFile = dataJsonObject.dat_file;
+            schoolInfo.xmlFile = dataJsonObject.xml_file;
+            schoolInfo.logoFile = dataJsonObject.logo;
 
             return true;
         } else {

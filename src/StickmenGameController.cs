@@ -111,9 +111,9 @@ public class StickmenGameController : MonoBehaviour
     public void EnableVuforia()
     {
         TrackableBehaviour[] objs = FindObjectsOfType<TrackableBehaviour>();
-        foreach (var trackalbe in objs)
+        foreach (var trackable in objs)
         {
-            trackalbe.enabled = true;
+            trackable.enabled = true;
         }
         CameraDevice.Instance.Start();
     }
@@ -121,9 +121,9 @@ public class StickmenGameController : MonoBehaviour
     public void DisableVuforia()
     {
         TrackableBehaviour[] objs = FindObjectsOfType<TrackableBehaviour>();
-        foreach (var trackalbe in objs)
+        foreach (var trackable in objs)
         {
-            trackalbe.enabled = false;
+            trackable.enabled = false;
         }
         CameraDevice.Instance.Stop();
     }
@@ -261,11 +261,11 @@ public class StickmenGameController : MonoBehaviour
                 // Only the first active trackable is used. The inner break stops at its first
                 // matching scan item, and the outer break ends the loop after one trackable, so at
                 // most one barrage is sent.
-                foreach (var trackalbe in activeTrackable)
+                foreach (var trackable in activeTrackable)
                 {
                     foreach (var item in items)
                     {
-                        if (trackalbe.TrackableName == item.arName)
+                        if (trackable.TrackableName == item.arName)
                         {
                             // The sent text is added locally; the field is cleared only if it was
                             // not edited before the server answered.
@@ -419,21 +419,21 @@ public class StickmenGameController : MonoBehaviour
         {
             var behaviours = TrackerManager.Instance.GetStateManager().GetTrackableBehaviours();
             var items = StickmenNetwork.Instance.scanInfo.items;
-            foreach (var trackalbe in behaviours)
+            foreach (var trackable in behaviours)
             {
                 foreach (var item in items)
                 {
-                    if (trackalbe.TrackableName == item.arName)
+                    if (trackable.TrackableName == item.arName)
                     {
                         //添加视频
-                        trackalbe.gameObject.name = trackalbe.TrackableName;
-                        trackalbe.gameObject.AddComponent<SendMessageTrackableEventHandler>();
-                        trackalbe.gameObject.AddComponent<TurnOffBehaviour>();
+                        trackable.gameObject.name = trackable.TrackableName;
+                        trackable.gameObject.AddComponent<SendMessageTrackableEventHandler>();
+                        trackable.gameObject.AddComponent<TurnOffBehaviour>();
 
                         // Trackables are moved away from the origin at setup; tracking repositions
                         // them when a target is found.
-                        trackalbe.transform.position = new Vector3(0f, 0f, -100f);
-                        var videoBehav = GameObject.Instantiate(m_ARVideoPrefab, trackalbe.transform, false);
+                        trackable.transform.position = new Vector3(0f, 0f, -100f);
+                        var videoBehav = GameObject.Instantiate(m_ARVideoPrefab, trackable.transform, false);
                         var videoNameBehav = videoBehav.GetComponent<VideoNameBehaviour>();
                         videoNameBehav.videoUrl = item.videoFile;
                         videoNameBehav.thumbUrl = item.thumb;

@@ -84,7 +84,7 @@ public class StickmenLoginController : MonoBehaviour
     float m_AccumedLoadingTime = 0f;
     float m_ClampedLoadingProgress = 0f;
     bool m_InLoading = false;
-    float m_PrevAsyncLoadingProcess = 0f;
+    float m_PrevAsyncLoadingProgress = 0f;
 
     // Update is called once per frame
     void Update()
@@ -438,7 +438,7 @@ public class StickmenLoginController : MonoBehaviour
         m_ClampedLoadingProgress = 0f;
         m_InLoading = true;
         m_MultiplySpeed = 1f;
-        m_PrevAsyncLoadingProcess = 0f;
+        m_PrevAsyncLoadingProgress = 0f;
 
         AsyncOperation asyncLoadingProgress = SceneManager.LoadSceneAsync(AsyncSceneName);
         // With activation disallowed, Unity keeps progress at or below 0.9 until activation is
@@ -447,7 +447,7 @@ public class StickmenLoginController : MonoBehaviour
         asyncLoadingProgress.allowSceneActivation = false;
         while (m_ClampedLoadingProgress < 1.0f)
         {
-            if (asyncLoadingProgress.progress - m_PrevAsyncLoadingProcess < 0.01f)
+            if (asyncLoadingProgress.progress - m_PrevAsyncLoadingProgress < 0.01f)
             {
                 // Each frame with under 1% real progress slows the fake timer by 20%. Ten stalled
                 // frames leave speed near 0.107.
@@ -463,7 +463,7 @@ public class StickmenLoginController : MonoBehaviour
             {
                 asyncLoadingProgress.allowSceneActivation = true;
             }
-            m_PrevAsyncLoadingProcess = asyncLoadingProgress.progress;
+            m_PrevAsyncLoadingProgress = asyncLoadingProgress.progress;
             m_ClampedLoadingProgress = Mathf.Min(asyncLoadingProgress.progress, m_ClampedLoadingProgress);
             yield return null;
         }
