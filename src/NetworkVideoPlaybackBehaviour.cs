@@ -688,7 +688,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
 
                     // Without fill the mesh keeps width 0.1 and takes its depth from the video
                     // ratio: 1280x720 gives (-0.1, 0.1, 0.05625).
-                    float ratio = (float)height / (float)width;
+                    float ratio = (float)height / width;
                     this.transform.localScale = new Vector3(-0.1f, 0.1f, 0.1f * ratio);
                 }
 
@@ -800,8 +800,8 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
             {
                 // The aspect ratio comes from the thumbnail sprite, not the video, so a sprite
                 // must already be set.
-                float thumbWidth = (float)m_ThumbImage.sprite.texture.width;
-                float thumbHeight = (float)m_ThumbImage.sprite.texture.height;
+                float thumbWidth = m_ThumbImage.sprite.texture.width;
+                float thumbHeight = m_ThumbImage.sprite.texture.height;
                 float aspectRatio = thumbWidth / thumbHeight;
 
                 // Any orientation other than the two landscape ones, including upside-down
@@ -974,7 +974,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
     StickmenGameController m_GameController;
 
     /// <summary>
-    /// 1.按钮切换播放展示方式
+    /// 按钮切换播放展示方式
     /// </summary>
     private int mVideoPlayMethod = 0;             
     private Button mButtonSwitchDisplayMethod;     
@@ -1113,7 +1113,6 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
         {
             m_ThumbImage.material.SetFloat("_Switch", 1);
             m_renderer.material.SetFloat("_Switch", 1);
-            color16.Remove(0);
             Debug.Log("color16" + color16);
             // ColorUtility.TryParseHtmlString accepts forms such as "#RRGGBB", "#RRGGBBAA" and
             // named colours. On failure the switch stays on and no colour is pushed. "_Forground"

@@ -22,11 +22,10 @@ public class NetworkVideoPlayer : MonoBehaviour {
             // An empty url marks that the clip has not been downloaded yet; once set, taps only
             // toggle play and pause.
             if (string.IsNullOrEmpty(m_VideoPlayer.url)) {
-                StickmenNetwork.Instance.DownloadResource(m_FilePath, delegate (bool bSuccess, string path, UnityEngine.WWW www) {
+                StickmenNetwork.Instance.DownloadResource(m_FilePath, delegate (bool bSuccess, string path, WWW www) {
                     if (bSuccess) {
                         m_VideoPlayer.url = "file://" + path;
                         m_VideoPlayer.Prepare();
-                        VideoAspectRatio videoAspectRatio = m_VideoPlayer.aspectRatio;
                         m_VideoPlayer.Play();
                     }
                 }, null);

@@ -82,7 +82,7 @@ public class StickmenGameController : MonoBehaviour
         var evParam = new Dictionary<string, object>();
         int sid = StickmenNetwork.Instance.loginResult.schoolId;
         evParam.Add(StickmenTalkingDataUtils.CustomEvent.AR_Scan.ToString(), "S_" + sid);
-        TalkingDataGA.OnEvent("AR_Scan", evParam);
+        TalkingDataGA.OnEvent(StickmenTalkingDataUtils.CustomEvent.AR_Scan.ToString(), evParam);
     }
 
     // Use this for initialization

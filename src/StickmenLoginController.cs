@@ -64,7 +64,7 @@ public class StickmenLoginController : MonoBehaviour
     void Start()
     {
         //读取是否接受用户协议
-        m_ToggleUserPermission.isOn = (PlayerPrefs.GetInt("UserPermission", 0) == 0 ? false : true);
+        m_ToggleUserPermission.isOn = PlayerPrefs.GetInt("UserPermission", 0) != 0;
 
         var info = StickmenNetwork.Instance.cookieCache;
         if (info != null)
@@ -477,7 +477,7 @@ public class StickmenLoginController : MonoBehaviour
         // a 1080x1920 reference (ratio 0.5625) and a 1000x1000 texture (ratio 1), the size becomes
         // 1920x1920.
         float uiRatio = scaler.referenceResolution.x / scaler.referenceResolution.y;
-        float texRatio = (float)tex.width / (float)tex.height;
+        float texRatio = (float)tex.width / tex.height;
 
         if (uiRatio > texRatio)
         {

@@ -63,7 +63,7 @@ public class UIPanelVideoList : MonoBehaviour
         float aspectRatio = 16f / 9f;
         if (thumbImage.sprite != null && thumbImage.sprite.texture != null)
         {
-            aspectRatio = (float)thumbImage.sprite.texture.width / (float)thumbImage.sprite.texture.height;
+            aspectRatio = (float)thumbImage.sprite.texture.width / thumbImage.sprite.texture.height;
         }
         ScreenOrientation orientation = aspectRatio > 1f ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
         m_Player.doPlayVideo(path, orientation, aspectRatio, true, false);

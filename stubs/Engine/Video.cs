@@ -2,13 +2,10 @@
 // the file, and the time advances while it plays.
 namespace UnityEngine.Video
 {
-    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
-
     public class VideoPlayer : Behaviour
     {
         string m_Url = string.Empty;
         public bool isLooping;
-        public VideoAspectRatio aspectRatio = VideoAspectRatio.FitHorizontally;
         public double time;
         public double length { get; private set; }
         public uint width { get; private set; }
